@@ -62,13 +62,14 @@ namespace lanviRio
                             string fn = Path.GetFileNameWithoutExtension(GetLogFn(methodBase.DeclaringType.Namespace));
                             //超過指定檔理的日誌檔，log.log轉移到log_0001.log
                             string[] list = Directory.GetFiles(GetLogPath(), fn + "_????.log");
+                            Array.Sort(list);
                             int movecnt = 1;
                             if (list.Length > 0)
                             {
                                 string filen = Path.GetFileNameWithoutExtension(list[list.Length - 1]);
                                 movecnt = Convert.ToInt32(filen.Substring(filen.Length-3)) + 1;
                             }
-                            fn = string.Format(@"{0}\{1}_{2:D4}.log", GetLogPath(), fn, movecnt);
+                            fn = string.Format(@"{0}{1}_{2:D4}.log", GetLogPath(), fn, movecnt);
                             try
                             {
                                 fileInfo.MoveTo(fn);
@@ -227,7 +228,7 @@ namespace lanviRio
             string rst = LogPath;
             //未指定，以程式執行目錄下的Log為準
             if (rst.Equals(""))
-                rst = System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "Log\\";
+                rst = Path.Combine(System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "Log") + Path.DirectorySeparatorChar;
             if (!Directory.Exists(rst))
                 Directory.CreateDirectory(rst);
             return rst;
@@ -238,7 +239,7 @@ namespace lanviRio
         /// <returns></returns>
         private static String GetLogFn(String NameSpace)
         {
-            string strSubName = System.AppDomain.CurrentDomain.SetupInformation.ApplicationName;
+            string strSubName = System.AppDomain.CurrentDomain.SetupInformation.ApplicationName ?? "";
             if (strSubName.IndexOf('.') < 0)
                 strSubName = NameSpace;
             else

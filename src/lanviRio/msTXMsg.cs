@@ -226,7 +226,7 @@ namespace lanviRio
             string rst = MsgFilePath;
             //未指定，以程式執行目錄為準
             if (rst.Equals(""))
-                rst = System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\";
+                rst = System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase + Path.DirectorySeparatorChar;
             return rst;
         }
 
