@@ -17,17 +17,16 @@ uint32_t GetCurrentProcessId(void)
     return (uint32_t)getpid();
 }
 
-int64_t GetLastError(void)
+uint32_t GetLastError(void)
 {
     return errno;
 }
 
-uint64_t Sleep(uint64_t dwmilliseconds)
+void Sleep(uint32_t dwmilliseconds)
 {
     struct timespec t = { (time_t)(dwmilliseconds / 1000), (long)(dwmilliseconds % 1000) * 1000000L };
     while (nanosleep(&t, &t) != 0 && errno == EINTR)
         ;
-    return 0;
 }
 
 /* "aa:bb:cc:dd:ee:ff" 寫入 mac 的 6 個位元組 */

@@ -130,12 +130,14 @@ namespace lanviRio
             string s = "";
             try
             {
+                byte[] results = new byte[Data.Length / 2];
                 for (int i = 0; i < Data.Length / 2; ++i)
                 {
                     byte b = Convert.ToByte(Data.Substring(i * 2, 2), 16);
                     b ^= 84;
-                    s = Convert.ToChar(b) + s;
+                    results[results.Length - i - 1] = b;
                 }
+                s = Encoding.Default.GetString(results);
             }
             catch
             {

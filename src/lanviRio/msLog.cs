@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace lanviRio
@@ -38,6 +39,7 @@ namespace lanviRio
         /// <param name="errlvl"></param>
         /// <param name="kind"></param>
         /// <param name="msg"></param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private static void Add(MethodBase methodBase, int errlvl, string kind, params string[] msg)
         {
             try

@@ -1,5 +1,8 @@
 using System;
+using System.ComponentModel;
+using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 
 namespace lanviRio
@@ -20,14 +23,13 @@ namespace lanviRio
         /// </summary>
         /// <returns></returns>
         [DllImport("kernel32.dll", EntryPoint = "GetLastError")]
-        extern public static long GetLastError();
+        extern public static uint GetLastError();
         /// <summary>
         /// Sleep多久
         /// </summary>
         /// <param name="dwmilliseconds"></param>
-        /// <returns></returns>
         [DllImport("kernel32.dll", EntryPoint = "Sleep")]
-        extern public static ulong Sleep(ulong dwmilliseconds);
+        extern public static void Sleep(uint dwmilliseconds);
         [DllImport("Iphlpapi.dll", EntryPoint = "SendARP")]
         private static extern int SendARP(Int32 dest, Int32 host, ref Int64 mac, ref Int32 length);
 
@@ -101,7 +103,7 @@ namespace lanviRio
             try
             {
                 //獲取DNS服務器的別名清單
-                string ip = Dns.GetHostEntry(PcName).AddressList[0].ToString();
+                string ip = Dns.GetHostEntry(PcName).AddressList.First(a => a.AddressFamily == AddressFamily.InterNetwork).ToString();
 
                 return GetIpMAC(ip);
             }
@@ -130,6 +132,8 @@ namespace lanviRio
                 Int64 macinfo = new Int64();
                 Int32 len = 6;
                 int res = SendARP(ldest, 0, ref macinfo, ref len);
+                if (res != 0)
+                    throw new Win32Exception(res);
                 return BitConverter.ToString(BitConverter.GetBytes(macinfo), 0, 6);
             }
             catch (Exception e)

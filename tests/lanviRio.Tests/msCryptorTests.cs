@@ -24,6 +24,7 @@ namespace lanviRio.Tests
         {
             Assert.Equal("373635", msCryptor.MSEncode("abc"));
             Assert.Equal("Hello 123", msCryptor.MSDecode(msCryptor.MSEncode("Hello 123")));
+            Assert.Equal("測試 abc", msCryptor.MSDecode(msCryptor.MSEncode("測試 abc")));
             Assert.Equal("not hex", msCryptor.MSDecode("not hex"));
         }
 

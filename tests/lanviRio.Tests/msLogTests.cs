@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using lanviRio;
 using Xunit;
 
@@ -55,6 +56,13 @@ namespace lanviRio.Tests
         }
 
         [Fact]
+        public void Journal_FromManyThreads_KeepsEveryLine()
+        {
+            System.Threading.Tasks.Parallel.For(0, 400, i => msLog.Journal("thread", i.ToString()));
+            Assert.Equal(400, File.ReadAllLines(LogFile()).Length);
+        }
+
+        [Fact]
         public void Journal_WithoutPathOrName_WritesToLogFolderUnderApplicationBase()
         {
             msLog.LogPath = "";
@@ -64,7 +72,7 @@ namespace lanviRio.Tests
             try
             {
                 msLog.Journal("default path");
-                Assert.EndsWith("---default path ", File.ReadAllLines(file)[0]);
+                Assert.EndsWith("---default path ", File.ReadAllLines(file).Last());
             }
             finally
             {

@@ -35,6 +35,7 @@ namespace lanviRio.Tests
             }
             Assert.NotEqual(0, checkedAddresses);
             Assert.Matches("^([0-9A-F]{2}-){5}[0-9A-F]{2}$", msNetInfo.GetPcMAC());
+            Assert.StartsWith("203.0.113.1(", msNetInfo.GetIpMAC("203.0.113.1"));
         }
 
         [Fact]
