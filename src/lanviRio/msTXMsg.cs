@@ -133,7 +133,7 @@ namespace lanviRio
             }
             TXMsg txMsg = new TXMsg();
             txMsg.ReplyCode = ReplyCode;
-            int fileName = 0;
+            int fileIndex = 0;
             try
             {
                 initTxDef();
@@ -151,14 +151,14 @@ namespace lanviRio
                 }
                 else //處理方式定義在msMsgProc.xml
                 {
-                    fileName = 1;
+                    fileIndex = 1;
                     txMsg.ProcMethod = getProcMethod(ReplyCode, ProcID, proc);
                 }
             }
             catch (Exception ex)
             {
                 txMsg.Desc = "訊息資料處理錯誤!";
-                if (fileName == 0)
+                if (fileIndex == 0)
                     txMsg.ProcMethod = "處理發生問題檔案:" + GetMsgDefPath() + msMsgDefFN;
                 else
                     txMsg.ProcMethod = "處理發生問題檔案:" + GetMsgDefPath() + msMsgProcFN;
@@ -216,8 +216,7 @@ namespace lanviRio
         //增加Node TXMsg節點，取得一TX訊息
         public static TXMsg GetTxMsg(XmlNode Node, string ReplyCode, params string[] proc)
         {
-            TXMsg txMsg = GetTxMsg(Node, ReplyCode, 0, proc);
-            return txMsg;
+            return GetTxMsg(Node, ReplyCode, 0, proc);
         }
         //設定檔路徑
         private static string GetMsgDefPath()
@@ -238,7 +237,6 @@ namespace lanviRio
         public static string shareFileRead(string FName)
         {
             string strTemp;
-            XmlDocument xdoc = new XmlDocument();
 
             FileStream fileStream = new FileStream(FName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
