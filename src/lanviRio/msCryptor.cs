@@ -51,11 +51,11 @@ namespace lanviRio
             // 準備操作對象
             MemoryStream memStream = new MemoryStream();
             DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();
-            CryptoStream encStream = new CryptoStream(memStream, descsp.CreateDecryptor(Encoding.UTF8.GetBytes(Key), Encoding.UTF8.GetBytes(strIV)), CryptoStreamMode.Write);
+            CryptoStream decStream = new CryptoStream(memStream, descsp.CreateDecryptor(Encoding.UTF8.GetBytes(Key), Encoding.UTF8.GetBytes(strIV)), CryptoStreamMode.Write);
 
             //作DES解密
-            encStream.Write(bytes, 0, bytes.Length);
-            encStream.FlushFinalBlock();
+            decStream.Write(bytes, 0, bytes.Length);
+            decStream.FlushFinalBlock();
 
             //返回解密結果
             return Encoding.UTF8.GetString(memStream.ToArray());
@@ -93,11 +93,11 @@ namespace lanviRio
             // 準備操作對象
             MemoryStream memStream = new MemoryStream();
             DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();
-            CryptoStream encStream = new CryptoStream(memStream, descsp.CreateDecryptor(Encoding.UTF8.GetBytes("CHANGEME"), Encoding.UTF8.GetBytes(strIV)), CryptoStreamMode.Write);
+            CryptoStream decStream = new CryptoStream(memStream, descsp.CreateDecryptor(Encoding.UTF8.GetBytes("CHANGEME"), Encoding.UTF8.GetBytes(strIV)), CryptoStreamMode.Write);
 
             //作DES解密
-            encStream.Write(bytes, 0, bytes.Length);
-            encStream.FlushFinalBlock();
+            decStream.Write(bytes, 0, bytes.Length);
+            decStream.FlushFinalBlock();
 
             //返回解密結果
             return Encoding.UTF8.GetString(memStream.ToArray());
@@ -152,14 +152,14 @@ namespace lanviRio
         /// <returns></returns>
         public static string CheckSum(string Data)
         {
-            byte[] a = Encoding.UTF8.GetBytes(Data + "CHANGEME");
-            byte b = 0;
+            byte[] bytes = Encoding.UTF8.GetBytes(Data + "CHANGEME");
+            byte sum = 0;
             // 8位异或校验码生成算法
-            foreach (byte c in a)
+            foreach (byte b in bytes)
             {
-                b ^= c;
+                sum ^= b;
             }
-            return string.Format("{0:X2}", b);
+            return string.Format("{0:X2}", sum);
         }
     }
 }
